@@ -45,7 +45,7 @@ public class ExcelHeaderFooter
         // ファイルかどうか
         else if (System.IO.File.Exists(strOrginalFilename))
         {
-            execute(strOrginalFilename, (string)null);
+            execute(strOrginalFilename, null);
         }
 
         logger.Info("=== 処理終了 ===");
@@ -94,13 +94,13 @@ public class ExcelHeaderFooter
             ISheet worksheet = workbook.GetSheetAt(i);
 
             // Header
-            IHeader header = (IHeader)worksheet.Header;
+            IHeader header = worksheet.Header;
             logger.Debug("header left =[" + ConvLf2String(header.Left) + "]->[" + for_header_left + "]");
             logger.Debug("header center =[" + ConvLf2String(header.Center) + "]->[" + for_header_center + "]");
             logger.Debug("header ringht =[" + ConvLf2String(header.Right) + "]->[" + for_header_right + "]");
 
             // Footer
-            IFooter footer = (IFooter)worksheet.Footer;
+            IFooter footer = worksheet.Footer;
             logger.Debug("footer left =[" + ConvLf2String(footer.Left) + "]->[" + for_footer_left + "]");
             logger.Debug("footer center =[" + ConvLf2String(footer.Center) + "]->[" + for_footer_center + "]");
             logger.Debug("footer ringht =[" + ConvLf2String(footer.Right) + "]->[" + for_footer_right + "]");
@@ -147,7 +147,7 @@ public class ExcelHeaderFooter
 
                 if (strExt.Equals(".xlsx"))
                 {
-                    execute(strFileName, (string)null);
+                    execute(strFileName, null);
                 }
             }
         }
