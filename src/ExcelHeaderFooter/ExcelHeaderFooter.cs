@@ -111,17 +111,17 @@ public class ExcelHeaderFooter
             ExcelUtil.SetFooterText(worksheet, ConvLf(for_footer_left), ConvLf(for_footer_center), ConvLf(for_footer_right));
         }
 
-        string strOutputDir_S = string.Empty;
+        string strSuffix = string.Empty;
         if (isNew == true)
         {
-            strOutputDir_S = "_new";
+            strSuffix = "_new";
 
         }
         if (!string.IsNullOrEmpty(strOutputDir))
         {
             strOutputDir += System.IO.Path.DirectorySeparatorChar.ToString();
         }
-        string outfilename = strOutputDir + System.IO.Path.GetFileNameWithoutExtension(pFilename) + strOutputDir_S + System.IO.Path.GetExtension(pFilename);
+        string outfilename = strOutputDir + System.IO.Path.GetFileNameWithoutExtension(pFilename) + strSuffix + System.IO.Path.GetExtension(pFilename);
         logger.Info("output=[" + outfilename + "]");
 
         if (string.IsNullOrEmpty(outfilename))
